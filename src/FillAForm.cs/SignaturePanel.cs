@@ -90,12 +90,13 @@ public class SignaturePanel : Panel
 
     private void SignaturePanel_MouseDown(object? sender, MouseEventArgs e)
     {
+        Focus(); // a Panel is not focused by a click; Enter needs the focus
         // Check resize handles first
         activeHandle = HitTestResizeHandle(e.Location);
         if (activeHandle != ResizeHandle.None)
         {
             isResizing = true;
-            resizeStartMouse = e.Location;
+            resizeStartMouse = PointToScreen(e.Location);
             resizeStartBounds = Bounds;
             return; // don't draw when resizing
         }
@@ -116,7 +117,7 @@ public class SignaturePanel : Panel
         // Handle resizing
         if (isResizing)
         {
-            PerformResize(e.Location);
+            PerformResize(PointToScreen(e.Location));
             return;
         }
 
@@ -192,9 +193,9 @@ public class SignaturePanel : Panel
         return new Rectangle[]
         {
             new Rectangle(0, 0, h, h),                       // Top-left
-            new Rectangle(Width - h, 0, h, h),               // Top-right
-            new Rectangle(0, Height - h, h, h),              // Bottom-left
-            new Rectangle(Width - h, Height - h, h, h),      // Bottom-right
+            new Rectangle(ClientSize.Width - h, 0, h, h),    // Top-right
+            new Rectangle(0, ClientSize.Height - h, h, h),   // Bottom-left
+            new Rectangle(ClientSize.Width - h, ClientSize.Height - h, h, h), // Bottom-right
         };
     }
 
